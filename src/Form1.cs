@@ -475,7 +475,7 @@ namespace USBHIDControl
                             if (isImage == 1)
                             {
                                 string m = "0x" + (String.Format("{0:X}{1:X}", a[16], a[17]));
-                                tb_information.Text += "\r\n " + SelectDoubleLanguage("镜头ID：", "Current firmware version: ");
+                                tb_information.Text += "\r\n " + SelectDoubleLanguage("镜头ID：", "Lens ID: ");
                                 tb_information.Text += m;
                             }
                             else
