@@ -198,12 +198,13 @@ namespace USBHIDControl
                     t = 0;
                 }//end while
                 // Fewer than three remaining bytes cannot start a match, so they become literals;
-                // each adds 9 bits and flushes one byte, raising s by 1.
+                // each adds 9 bits, and every whole byte is flushed, leaving s below 8.
                 for (int k = i; k < readBytes; ++k)
                 {
                     buff = (buff << 9) + dataBuffer[k];
                     s += 9;
-                    writeBuffer[(++cusorNowByte)] = (byte)(buff >> (s -= 8));
+                    while (s >= 8)
+                        writeBuffer[(++cusorNowByte)] = (byte)(buff >> (s -= 8));
                     buff = getRightByte(buff, s);
                 }
 
@@ -235,20 +236,23 @@ namespace USBHIDControl
             byte s = 0;
             uint buff = 0;
             sourceStream.Read(read_buff, 0, bufferLength);
-            while (i < (int)bufferLength - 3)
+            // A block starts while a whole byte is left in the pending bits and the unread input;
+            // the final padding is shorter.
+            while (s + 8 * (bufferLength - 1 - i) >= 8)
             {
-                // Three plain bytes open each block, mirroring zipData.
-                buff = (buff << 8) + read_buff[++i];
-                dataBuffer[0] = (byte)(buff >> s);
-                buff = getRightByte(buff, s);
-                buff = (buff << 8) + read_buff[++i];
-                dataBuffer[1] = (byte)(buff >> s);
-                buff = getRightByte(buff, s);
-                buff = (buff << 8) + read_buff[++i];
-                dataBuffer[2] = (byte)(buff >> s);
-                buff = getRightByte(buff, s);
-                
-                p = 2;
+                // Three plain bytes open each block, mirroring zipData; a last block may hold
+                // fewer. Pending bits come first, so a byte is read only when fewer than 8 are left.
+                for (p = -1; p < 2 && s + 8 * (bufferLength - 1 - i) >= 8; )
+                {
+                    if (s < 8)
+                    {
+                        buff = (buff << 8) + read_buff[++i];
+                        s += 8;
+                    }
+                    dataBuffer[++p] = (byte)(buff >> (s -= 8));
+                    buff = getRightByte(buff, s);
+                }
+
                 while (p < 4095)
                 {
                     // Refills until at least 24 bits are pending, enough for a full match token,
@@ -259,6 +263,9 @@ namespace USBHIDControl
                         buff = (buff << 8) + read_buff[++i];
                         s += 8;
                     }
+
+                    if (i == (int)bufferLength - 1 && s < 9)
+                        break;
 
                     // Tests the flag, the highest of the s pending bits.
                     if ((buff >> (s - 1)) == 0)
@@ -293,23 +300,12 @@ namespace USBHIDControl
                             dataBuffer[++p] = dataBuffer[offset + j];
                         }
                     }
-
-
-                    if (i == (int)bufferLength - 1 && s < 9)
-                        break;
                 } 
                 
                 // Writes the rebuilt block; the outer loop then starts the next block with three
                 // plain bytes.
                 softStream.Write(dataBuffer, 0, p+1);
             }
-            //偏移加处理第一部分余下的数据
-            for (int k = i+1; k < bufferLength; ++k)
-            {
-                // Input bytes after the last one consumed are copied through unchanged.
-                softStream.WriteByte(read_buff[k]);
-
-                }
 
         }
         //得取数据24位的高8位数(相当于)
