@@ -156,6 +156,7 @@ namespace USBHIDControl
             Stream stream = rsp.GetResponseStream();
             byte[] buf = new byte[10000];
             stream.Read(buf, 0, 10000);
+            rsp.Close();
             tb_information.Text = "\r\n " + Encoding.Default.GetString(buf);
             url = (FirmwareList.Items[FirmwareList.SelectedIndex] as ListBoxItemEx).Body;
             string[] parts = url.Replace("VER ", ":").Split(':');
@@ -708,7 +709,7 @@ namespace USBHIDControl
             {
                 tb_information.Text = "";
                 tb_information.Text += SelectDoubleLanguage("没有可用设备连接", "Device not connected");
-                tb_information.Text += SelectDoubleLanguage("\r\n请关闭程序并连接设备", "Close the program and connect the device please");
+                tb_information.Text += SelectDoubleLanguage("\r\n请关闭程序并连接设备", "\r\nClose the program and connect the device please");
                 btn_send.Enabled = false;
             }
         }

@@ -188,7 +188,7 @@ namespace USBHIDControl
                     {
                         // Built from the label texts, so the ID keeps its 0x form and the speeds
                         // are the values last shown.
-                        s = this.text_Name.Text + "->" + this.label_id.Text + "->" + this.Min_focal_length.ToString() + "->" + this.Max_focal_length.ToString() + "->" + this.label_speed_at_max_length.Text + "->" + this.label_speed_at_min_length.Text;
+                        s = this.text_Name.Text + "->" + this.label_id.Text + "->" + this.Min_focal_length.ToString() + "->" + this.Max_focal_length.ToString() + "->" + this.label_speed_at_min_length.Text + "->" + this.label_speed_at_max_length.Text;
                         this.listBoxOfLen.Items[i] = s;  
                         this.listBoxOfLen.SetSelected(i, true);
                     }
@@ -196,7 +196,7 @@ namespace USBHIDControl
                 }
             }
             
-            s = this.text_Name.Text + "->" + this.label_id.Text + "->" + this.Min_focal_length.ToString() + "->" + this.Max_focal_length.ToString() + "->" + this.label_speed_at_max_length.Text + "->" + this.label_speed_at_min_length.Text;
+            s = this.text_Name.Text + "->" + this.label_id.Text + "->" + this.Min_focal_length.ToString() + "->" + this.Max_focal_length.ToString() + "->" + this.label_speed_at_min_length.Text + "->" + this.label_speed_at_max_length.Text;
             this.listBoxOfLen.Items.Add(s);
             // Selecting the new last item changes the selection, which raises SelectedIndexChanged
             // and reloads the sliders and properties from it.

@@ -7,7 +7,8 @@
  *   ADAPTER_LENS              id,min,max with the ID in hex, default 1A2B,18,55
  *   ADAPTER_FLASH             the flash image file, default adapter-flash.bin
  *   ADAPTER_UNPLUG            seconds after the device is opened when it goes away; unset, never
- * CreateFile returns a dup of one end of a socketpair; a thread answers the reports written to it.
+ * Each handle that CreateFile opens is one end of its own socketpair, with a thread that answers
+ * the reports written to it; as on Windows, every open handle receives every input report.
  */
 #include <pthread.h>
 #include <stdint.h>
@@ -25,10 +26,11 @@ typedef struct { DWORD cbSize; GUID classGuid; DWORD flags; void *reserved; } SP
 
 #define INVALID_HANDLE ((HANDLE)(intptr_t)-1)
 #define REPORT 65
+#define HANDLES 16
 
 static const GUID hid_guid = { 0x4d1e55b2, 0xf16f, 0x11cf, { 0x88, 0xcb, 0x00, 0x11, 0x11, 0x00, 0x00, 0x30 } };
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static int host_end = -1, adapter_end = -1, unplugged = 0;
+static int host_ends[HANDLES], adapter_ends[HANDLES], opened = 0, flashing = 0, unplugged = 0;
 
 static const char *env(const char *name, const char *value)
 {
@@ -86,25 +88,32 @@ static int answer(const uint8_t *in, uint8_t *out, int *flashing)
     return 0;
 }
 
+/* Serves one handle until it is closed; answers go to every open handle, dropped where it is full. */
 static void *serve(void *arg)
 {
     uint8_t in[REPORT], out[REPORT];
-    int flashing = 0;
-    (void)arg;
-    while (recv(adapter_end, in, REPORT, 0) > 0) {
+    int slot = (intptr_t)arg;
+    while (recv(adapter_ends[slot], in, REPORT, 0) > 0) {
         memset(out, 0, REPORT);
+        pthread_mutex_lock(&lock);
         if (answer(in + 1, out + 1, &flashing))
-            send(adapter_end, out, REPORT, MSG_NOSIGNAL);
+            for (int i = 0; i < opened; i++)
+                if (host_ends[i] >= 0)
+                    send(adapter_ends[i], out, REPORT, MSG_NOSIGNAL | MSG_DONTWAIT);
+        pthread_mutex_unlock(&lock);
     }
+    close(adapter_ends[slot]);
     return NULL;
 }
 
 static void *unplug(void *arg)
 {
-    sleep(atoi(arg));
+    sleep((intptr_t)arg);
     pthread_mutex_lock(&lock);
     unplugged = 1;
-    shutdown(host_end, SHUT_RDWR);
+    for (int i = 0; i < opened; i++)
+        if (host_ends[i] >= 0)
+            shutdown(host_ends[i], SHUT_RDWR);
     pthread_mutex_unlock(&lock);
     return NULL;
 }
@@ -172,16 +181,12 @@ HANDLE CreateFileW(const uint16_t *name, DWORD access, DWORD share, void *securi
     while (name[i] && i < sizeof path && name[i] == (uint8_t)path[i])
         i++;
     pthread_mutex_lock(&lock);
-    if (!unplugged && !name[i] && !path[i]) {
-        if (host_end < 0 && socketpair(AF_UNIX, SOCK_SEQPACKET, 0, ends) == 0) {
-            host_end = ends[0];
-            adapter_end = ends[1];
-            pthread_create(&thread, NULL, serve, NULL);
-            if (getenv("ADAPTER_UNPLUG"))
-                pthread_create(&thread, NULL, unplug, getenv("ADAPTER_UNPLUG"));
-        }
-        if (host_end >= 0)
-            fd = dup(host_end);
+    if (!unplugged && !name[i] && !path[i] && opened < HANDLES && socketpair(AF_UNIX, SOCK_SEQPACKET, 0, ends) == 0) {
+        fd = host_ends[opened] = ends[0];
+        adapter_ends[opened] = ends[1];
+        pthread_create(&thread, NULL, serve, (void *)(intptr_t)opened++);
+        if (getenv("ADAPTER_UNPLUG"))
+            pthread_create(&thread, NULL, unplug, (void *)(intptr_t)atoi(getenv("ADAPTER_UNPLUG")));
     }
     pthread_mutex_unlock(&lock);
     return fd < 0 ? INVALID_HANDLE : (HANDLE)(intptr_t)fd;
@@ -205,5 +210,10 @@ BOOL WriteFile(HANDLE file, const void *buffer, DWORD size, DWORD *written, void
 
 BOOL CloseHandle(HANDLE handle)
 {
+    pthread_mutex_lock(&lock);
+    for (int i = 0; i < opened; i++)
+        if (host_ends[i] == (int)(intptr_t)handle)
+            host_ends[i] = -1;
+    pthread_mutex_unlock(&lock);
     return close((int)(intptr_t)handle) == 0;
 }
