@@ -60,7 +60,12 @@ namespace USBHIDControl.Tests
         /// </summary>
         public static void Raise(Control control, string method)
         {
-            Invoke(() => control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty }));
+            Invoke(() => Call(control, method, EventArgs.Empty));
+        }
+
+        public static object Call(object owner, string method, params object[] arguments)
+        {
+            return owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, arguments);
         }
 
         public static void WaitFor(Func<bool> condition, string what, int seconds = 15)
