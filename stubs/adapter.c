@@ -45,11 +45,11 @@ static void device_path(char *path, size_t size)
 }
 
 /* Answers one 64-byte report; returns 1 when an answer is in out. */
-static int answer(const uint8_t *in, uint8_t *out, int *flashing)
+static int answer(const uint8_t *in, uint8_t *out)
 {
     static const uint8_t head[4] = { 0x95, 0x27, 0x68, 0x18 };
     memcpy(out, head, 4);
-    if (*flashing) {
+    if (flashing) {
         FILE *f = fopen(env("ADAPTER_FLASH", "adapter-flash.bin"), "ab");
         if (f) {
             fwrite(in, 1, 64, f);
@@ -64,7 +64,7 @@ static int answer(const uint8_t *in, uint8_t *out, int *flashing)
         FILE *f = fopen(env("ADAPTER_FLASH", "adapter-flash.bin"), "wb");
         if (f)
             fclose(f);
-        *flashing = 1;
+        flashing = 1;
         out[4] = out[5] = 0x01;
         return 1;
     }
@@ -96,7 +96,7 @@ static void *serve(void *arg)
     while (recv(adapter_ends[slot], in, REPORT, 0) > 0) {
         memset(out, 0, REPORT);
         pthread_mutex_lock(&lock);
-        if (answer(in + 1, out + 1, &flashing))
+        if (answer(in + 1, out + 1))
             for (int i = 0; i < opened; i++)
                 if (host_ends[i] >= 0)
                     send(adapter_ends[i], out, REPORT, MSG_NOSIGNAL | MSG_DONTWAIT);

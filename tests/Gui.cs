@@ -31,7 +31,19 @@ namespace USBHIDControl.Tests
                 control.CreateControl();
                 IntPtr handle = control.Handle;
                 ready.Set();
-                Application.Run();
+                // The program updates its controls from other threads too; should that ever break
+                // the message loop, it is reported and started again, so later tests still run.
+                while (true)
+                {
+                    try
+                    {
+                        Application.Run();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.Error.WriteLine("The message loop stopped: " + e);
+                    }
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
@@ -42,12 +54,18 @@ namespace USBHIDControl.Tests
 
         public static T Invoke<T>(Func<T> function)
         {
-            return (T)invoker.Invoke(function);
+            if (!invoker.InvokeRequired)
+                return function();
+            IAsyncResult call = invoker.BeginInvoke(function);
+            for (int i = 0; i < 12000 && !call.IsCompleted; i++)
+                Thread.Sleep(10);
+            Assert.True(call.IsCompleted, "The UI thread answers");
+            return (T)invoker.EndInvoke(call);
         }
 
         public static void Invoke(Action action)
         {
-            invoker.Invoke(action);
+            Invoke(() => { action(); return true; });
         }
 
         public static T Get<T>(object owner, string field)

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
-using USBHIDControl;
 using Xunit;
 
 namespace USBHIDControl.Tests
