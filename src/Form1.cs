@@ -155,9 +155,11 @@ namespace USBHIDControl
             HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
             Stream stream = rsp.GetResponseStream();
             byte[] buf = new byte[10000];
-            stream.Read(buf, 0, 10000);
+            int read = 0, n;
+            while (read < buf.Length && (n = stream.Read(buf, read, buf.Length - read)) > 0)
+                read += n;
             rsp.Close();
-            tb_information.Text = "\r\n " + Encoding.Default.GetString(buf);
+            tb_information.Text = "\r\n " + Encoding.Default.GetString(buf, 0, read);
             url = (FirmwareList.Items[FirmwareList.SelectedIndex] as ListBoxItemEx).Body;
             string[] parts = url.Replace("VER ", ":").Split(':');
             string[] partsver = parts[1].Split('.');
@@ -336,12 +338,12 @@ namespace USBHIDControl
                 // convert byte array to string
                 string str = Encoding.Default.GetString(Bytes, 0, Bytes.Length);
                 string[] slist;
-                slist = str.Split(delimiter, StringSplitOptions.RemoveEmptyEntries);
+                slist = str.Split(delimiter, StringSplitOptions.None);
                 int i = 0, len;
                 switch (AdapterType)
                 {
                     case TZC01:
-                        for (len = 0; len < slist.Length;len += 6)
+                        for (len = 0; len + 5 < slist.Length;len += 6)
                         {
                             int daparam = Convert.ToInt32(slist[1 + len],16);
                             Array.Copy(BitConverter.GetBytes(daparam), 0, CacheOfConfigTable, i, 4);
@@ -356,7 +358,7 @@ namespace USBHIDControl
                         }
                         break;
                     case TCX01:
-                        for (len = 0; len < slist.Length; len += 6)
+                        for (len = 0; len + 5 < slist.Length; len += 6)
                         {
                             int daparam = Convert.ToInt32(slist[1 + len], 16);
                             Array.Copy(BitConverter.GetBytes(daparam), 0, CacheOfConfigTable, i, 4);
@@ -475,7 +477,7 @@ namespace USBHIDControl
                             version[2] = a[8];
                             if (isImage == 1)
                             {
-                                string m = "0x" + (String.Format("{0:X}{1:X}", a[16], a[17]));
+                                string m = "0x" + (String.Format("{0:X}{1:X2}", a[16], a[17]));
                                 tb_information.Text += "\r\n " + SelectDoubleLanguage("镜头ID：", "Lens ID: ");
                                 tb_information.Text += m;
                             }
@@ -574,7 +576,15 @@ namespace USBHIDControl
         void DownloadListResponse(IAsyncResult ar)
         {
             RequestState rs = (RequestState)ar.AsyncState;
-            rs.response = (HttpWebResponse)rs.request.EndGetResponse(ar);
+            try
+            {
+                rs.response = (HttpWebResponse)rs.request.EndGetResponse(ar);
+            }
+            catch (WebException)
+            {
+                tb_information.Text += "\r\n" + SelectDoubleLanguage("固件列表下载失败", "Firmware list download failed");
+                return;
+            }
             rs.streamResponse = rs.response.GetResponseStream();
             rs.streamResponse.BeginRead(rs.Buffer, 0, rs.Buffer.Length,
             new AsyncCallback(ListReadCallback), rs);
@@ -669,6 +679,7 @@ namespace USBHIDControl
                 j += Length;
             }
             while (Length != 0);
+            rsp.Close();
             return FirmwareBin.Length;
         }
         private void btn_send_Click(object sender, EventArgs e)

@@ -3,7 +3,7 @@
  * name->0xID->min->max->speed->speed. Selecting an item parses it into the properties below, whose
  * setters also refresh their labels, and loads the sliders. Moving a slider rewrites the last two
  * fields of the selected item in place. Join builds an item from the labels and name box, and
- * replaces an item whose text contains the same ID label once the user confirms. The list is read
+ * replaces an item whose ID field equals the ID label once the user confirms. The list is read
  * from and written to the file named through SetFileName, with every field ended by a carriage
  * return, so SetFileName must run before GetListFromFile or SaveList2File.
  */
@@ -172,7 +172,7 @@ namespace USBHIDControl
         }
 
         /// <summary>
-        /// An item counts as the same lens when its text contains the current ID label text. After
+        /// An item counts as the same lens when its ID field is the current ID label text. After
         /// OK it is overwritten in place and reselected; after Cancel nothing changes. Either way
         /// the method returns without appending.
         /// </summary>
@@ -182,7 +182,7 @@ namespace USBHIDControl
             for (int i = 0; i < this.listBoxOfLen.Items.Count; i++)
             {
                 string ss = this.listBoxOfLen.Items[i].ToString();
-                if (ss.Contains(this.label_id.Text))
+                if (ss.Replace("->", "%").Split('%')[1] == this.label_id.Text)
                 {
                     if (MessageBox.Show("This len is already in list,Do you confirm to change?", "Warning", MessageBoxButtons.OKCancel) == DialogResult.OK)
                     {
@@ -215,24 +215,27 @@ namespace USBHIDControl
             this.button_ok.Enabled = false;
             try
             {
-                FileStream fs = new FileStream(LSTFILENAME, FileMode.Open);
+                using (FileStream fs = new FileStream(LSTFILENAME, FileMode.Open))
+                {
                 byte[] data = new byte[fs.Length];             
 
                 fs.Read(data, 0, data.Length);
 
                 char[] rplc = { '\r' };
                 string getStr = Encoding.Default.GetString(data, 0, data.Length);
-                // Decoded with the system's default ANSI code page and split on carriage returns
-                // with empty pieces dropped; every six pieces make one item, e.g.
+                // Decoded with the system's default ANSI code page and split on carriage returns,
+                // keeping empty fields such as an empty name; every six pieces make one item, and
+                // the empty piece after the last \r is left, e.g.
                 // A\r0x1\r10\r20\r3\r4\r gives A->0x1->10->20->3->4.
-                string[] getStrArr = getStr.Split(rplc, StringSplitOptions.RemoveEmptyEntries);
+                string[] getStrArr = getStr.Split(rplc, StringSplitOptions.None);
                 this.listBoxOfLen.Items.Clear();
-                for (int i = 0; i < getStrArr.Length; i += 6)
+                for (int i = 0; i + 5 < getStrArr.Length; i += 6)
                 {
                     listBoxOfLen.Items.Add(getStrArr[i] + "->" + getStrArr[i + 1] + "->" + getStrArr[i + 2] + "->" + getStrArr[i + 3]+"->"+ getStrArr[i+4] + "->" + getStrArr[i+5]);
                 }
                 fs.Close();
                 return data.Length;
+                }
             }
             catch (IOException e)
             {
@@ -421,6 +424,8 @@ namespace USBHIDControl
                     e.Graphics.DrawString(item.Title, font1, Brushes.Black, new PointF(r.Left + 3, r.Top));
                     Font font2 = new Font("", (item.Heigh - 6) * 3 / 7, GraphicsUnit.Pixel);
                     e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Heigh - 6) * 2 / 3));
+                    font1.Dispose();
+                    font2.Dispose();
                 }
 
                 else
@@ -430,6 +435,8 @@ namespace USBHIDControl
                     e.Graphics.DrawString(item.Title, font1, Brushes.Black, new PointF(r.Left + 3, r.Top));
                     Font font2 = new Font("", (item.Heigh - 6) * 3 / 7, GraphicsUnit.Pixel);
                     e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Heigh - 6) * 2 / 3));
+                    font1.Dispose();
+                    font2.Dispose();
                 }
             }       
         }

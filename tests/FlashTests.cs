@@ -22,16 +22,16 @@ namespace USBHIDControl.Tests
             }
         }
 
-        // A lens from the list file and the adapter's lens, joined in the dialog with the lowest
-        // speed of the adapter type's sliders.
+        // A lens from the list file, the second one without a name, and the adapter's lens, joined
+        // in the dialog with the lowest speed of the adapter type's sliders.
         [Theory]
-        [InlineData(0, "TZC01_V2.1.0.bin", "lenlist-tzc01.idl", 3)]
-        [InlineData(1, "TCX01_V4.0.2.bin", "lenlist-tcx01.idl", 2)]
-        public void ConfigFlashesTheLensTableWithTheFirmware(int entry, string firmware, string list, int lowest)
+        [InlineData(0, "TZC01_V2.1.0.bin", "lenlist-tzc01.idl", 3, "Wide")]
+        [InlineData(1, "TCX01_V4.0.2.bin", "lenlist-tcx01.idl", 2, "")]
+        public void ConfigFlashesTheLensTableWithTheFirmware(int entry, string firmware, string list, int lowest, string name)
         {
             using (ProgramRun run = new ProgramRun())
             {
-                File.WriteAllText(Path.Combine(run.Folder, list), "Wide\r0x3C4D\r24\r70\r4\r12\r");
+                File.WriteAllText(Path.Combine(run.Folder, list), name + "\r0x3C4D\r24\r70\r4\r12\r");
                 run.Choose(entry);
                 run.Click(ProgramRun.Main, 629, 854, 314, 814);
                 run.Click(ProgramRun.Config, 665, 1003, 71, 270);
@@ -56,7 +56,7 @@ namespace USBHIDControl.Tests
                     }
                 }
                 Assert.Equal(expected, run.FlashedImage(expected.Length));
-                Assert.Equal("Wide\r0x3C4D\r24\r70\r4\r12\rno name\r0x1A2B\r18\r55\r" + lowest + "\r" + lowest + "\r",
+                Assert.Equal(name + "\r0x3C4D\r24\r70\r4\r12\rno name\r0x1A2B\r18\r55\r" + lowest + "\r" + lowest + "\r",
                     File.ReadAllText(Path.Combine(run.Folder, list)));
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using Xunit;
 
@@ -109,6 +110,26 @@ namespace USBHIDControl.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("ADAPTER_UNPLUG", null);
+            }
+        }
+    }
+
+    public class Form1WithoutServerTests
+    {
+        [Fact]
+        public void StartWithoutTheServerSaysTheListFailed()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Form1 form = Gui.Invoke(() => { Form1 f = new Form1(); f.Show(); return f; });
+                Gui.WaitFor(() => Gui.Get<TextBox>(form, "tb_information").Text.Contains("Firmware list download failed"), "the failure");
+                Gui.Invoke(() => form.Close());
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
             }
         }
     }

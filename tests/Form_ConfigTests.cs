@@ -33,14 +33,14 @@ namespace USBHIDControl.Tests
         [Fact]
         public void TheSavedListIsReadBack()
         {
-            string[] lenses = { "Wide->0x3C4D->24->70->4->12", "Prime->0x1A->50->50->9->9" };
+            string[] lenses = { "Wide->0x3C4D->24->70->4->12", "->0x5E->35->35->6->6", "Prime->0x1A->50->50->9->9" };
             Gui.Invoke(() =>
             {
                 Gui.Call(dialog, "SetFileName", file);
                 Lenses.Items.AddRange(lenses);
                 Gui.Call(dialog, "SaveList2File");
             });
-            Assert.Equal("Wide\r0x3C4D\r24\r70\r4\r12\rPrime\r0x1A\r50\r50\r9\r9\r", File.ReadAllText(file));
+            Assert.Equal("Wide\r0x3C4D\r24\r70\r4\r12\r\r0x5E\r35\r35\r6\r6\rPrime\r0x1A\r50\r50\r9\r9\r", File.ReadAllText(file));
 
             Gui.Invoke(() => Lenses.Items.Clear());
             Assert.Equal(File.ReadAllBytes(file).Length, Gui.Invoke(() => Gui.Call(dialog, "GetListFromFile")));
@@ -50,8 +50,10 @@ namespace USBHIDControl.Tests
         [Fact]
         public void JoinThenChoosingTheItemGivesEachSpeedToItsSlider()
         {
+            // An item whose ID only starts with the joined one is another lens.
             Gui.Invoke(() =>
             {
+                Lenses.Items.Add("Tele->0x1A2BC->70->200->6->8");
                 dialog.LenName = "Zoom";
                 dialog.ID = 0x1A2B;
                 dialog.Min_focal_length = 18;
@@ -61,7 +63,8 @@ namespace USBHIDControl.Tests
             });
             Gui.Raise(Gui.Get<Button>(dialog, "button3"), "OnClick");
 
-            Assert.Equal("Zoom->0x1A2B->18->55->5->9", Gui.Invoke(() => (string)Lenses.SelectedItem));
+            Assert.Equal(new[] { "Tele->0x1A2BC->70->200->6->8", "Zoom->0x1A2B->18->55->5->9" }, Gui.Invoke(() => Lenses.Items.Cast<string>().ToArray()));
+            Assert.Equal(1, Gui.Invoke(() => Lenses.SelectedIndex));
             Assert.Equal(5, Slider("trackBar1"));
             Assert.Equal(9, Slider("trackBar2"));
             Assert.True(Gui.Invoke(() => Gui.Get<Button>(dialog, "button_ok").Enabled));
