@@ -18,10 +18,8 @@ namespace USBHIDControl
     {
 
         //压缩
-        public void zipData(Stream souceFilePath, Stream targetFilePath)
+        public void zipData(Stream sourceStream, Stream targetStream)
         {
-            Stream sourceStream = souceFilePath;
-            Stream softStream = targetFilePath;
             int p; //p为数据流的开头, 设p=0,滑动窗口中将数据的第一个位置定为0 。设 i = 0.
             int i, t, maxLength, maxStart;//设最大匹配长度初始化为3，起始位置初始化为-1。
             int bufferLength = (int)sourceStream.Length;//获取数据的大小
@@ -32,9 +30,9 @@ namespace USBHIDControl
             byte[] writeBuffer = new byte[8092];//写入数据MAX 8+9+9+9+9+9+9+9+6 =8092
             // For each position, the index of the next later position in the block holding the
             // same byte, or 4096 when none follows; the match search uses it to skip ahead.
-            int[] leftMove = new int[4096];//记录相同的量。
+            int[] nextSame = new int[4096];//记录相同的量。
 
-            int cusorNowByte; //此时在writeBuffer的光标
+            int cursorNowByte; //此时在writeBuffer的光标
             bool sameOne, isNextSame;//是否相同,是否两位后相同
             // s counts the low bits of buff not yet written; every flush brings it below 8, so at
             // most 7 bits carry from one block to the next.
@@ -51,7 +49,7 @@ namespace USBHIDControl
                     for (int k = 0; k < Math.Min(3, readBytes); k++)
                     {
                         buff = (buff << 8) + dataBuffer[k];
-                        softStream.WriteByte((byte)(buff >> s));
+                        targetStream.WriteByte((byte)(buff >> s));
                         buff = getRightByte(buff, s);
                     }
                     for (int k = 3; k < readBytes; ++k)
@@ -60,7 +58,7 @@ namespace USBHIDControl
                         s += 9;
                         while (s >= 8)
                         {
-                            softStream.WriteByte((byte)((buff >> (s -= 8)) << 24 >> 24));
+                            targetStream.WriteByte((byte)((buff >> (s -= 8)) << 24 >> 24));
                         }
                         buff = getRightByte(buff, s);
                     }
@@ -74,10 +72,10 @@ namespace USBHIDControl
                     for (int j = i2 + 1; j < readBytes; ++j)
                     {
 
-                        leftMove[i2] = 4096;
+                        nextSame[i2] = 4096;
                         if (dataBuffer[i2] == dataBuffer[j])
                         {
-                            leftMove[i2] = j;
+                            nextSame[i2] = j;
                             break;
                         }
                     }
@@ -99,12 +97,12 @@ namespace USBHIDControl
                 maxLength = 3;
                 maxStart = -1;
                 t = 0;
-                cusorNowByte = 2;//从index 2开始写入数据
+                cursorNowByte = 2;//从index 2开始写入数据
 
                 while (readBytes - 3 >= i)
                 {//buffer结尾部少于3个字节则无法提供重复小
                     // A candidate source p must end before i, so a match never overlaps the bytes
-                    // it encodes, and the target must fit in the block. A p of 4096 from leftMove
+                    // it encodes, and the target must fit in the block. A p of 4096 from nextSame
                     // fails the first test and ends the search.
                     while (p + maxLength <= i && i + maxLength <= readBytes)
                     {//如果匹配部份得到缓冲开头 and 重复部份未包含在缓冲尾
@@ -133,7 +131,7 @@ namespace USBHIDControl
                         {
                             if (isNextSame)
                             {
-                                p = leftMove[p];  //跳到下一个相同的标志位置
+                                p = nextSame[p];  //跳到下一个相同的标志位置
                             }
                             else
                             {
@@ -160,7 +158,7 @@ namespace USBHIDControl
                             }
                             maxStart = p;
                             t = maxLength;
-                            p = leftMove[p];
+                            p = nextSame[p];
                             // Raising maxLength by one means a later candidate must be strictly
                             // longer to replace this one, so the first longest match wins.
                             ++maxLength;
@@ -188,7 +186,7 @@ namespace USBHIDControl
                     {
                         // Writes the top 8 pending bits; the shift pair keeps only the low 8 bits
                         // before the byte cast.
-                        writeBuffer[++cusorNowByte] = (byte)((buff >> (s -= 8)) << 24 >> 24);
+                        writeBuffer[++cursorNowByte] = (byte)((buff >> (s -= 8)) << 24 >> 24);
                     }
                     buff = getRightByte(buff, s); //获取丢出高八位的数据流
 
@@ -204,17 +202,17 @@ namespace USBHIDControl
                     buff = (buff << 9) + dataBuffer[k];
                     s += 9;
                     while (s >= 8)
-                        writeBuffer[(++cusorNowByte)] = (byte)(buff >> (s -= 8));
+                        writeBuffer[(++cursorNowByte)] = (byte)(buff >> (s -= 8));
                     buff = getRightByte(buff, s);
                 }
 
-                    // Writes bytes 0..cusorNowByte: the three plain bytes plus every flushed token
+                    // Writes bytes 0..cursorNowByte: the three plain bytes plus every flushed token
                     // byte.
-                    softStream.Write(writeBuffer, 0, cusorNowByte+1);
+                    targetStream.Write(writeBuffer, 0, cursorNowByte+1);
             }
             //最后一个格式是1000 0000，需要便抹掉它
             if(s != 0)
-                softStream.WriteByte((byte)(buff << 8-s));
+                targetStream.WriteByte((byte)(buff << 8-s));
 
             //无文件操作。
         }
@@ -224,10 +222,8 @@ namespace USBHIDControl
         /// block ends when 4096 bytes are produced, or when input runs out with fewer than 9
         /// pending bits, too few for even a literal, so final padding bits are skipped.
         /// </summary>
-        public void unzipData(Stream souceFilePath, Stream targetFilePath)
+        public void unzipData(Stream sourceStream, Stream targetStream)
         {
-            Stream sourceStream = souceFilePath;
-            Stream softStream = targetFilePath;
             uint offset = 0, length = 0; //距开头的偏移和长度
             int bufferLength = (int)sourceStream.Length;
             byte[] dataBuffer = new byte[4096];
@@ -264,7 +260,7 @@ namespace USBHIDControl
                         s += 8;
                     }
 
-                    if (i == (int)bufferLength - 1 && s < 9)
+                    if (i == bufferLength - 1 && s < 9)
                         break;
 
                     // Tests the flag, the highest of the s pending bits.
@@ -304,7 +300,7 @@ namespace USBHIDControl
                 
                 // Writes the rebuilt block; the outer loop then starts the next block with three
                 // plain bytes.
-                softStream.Write(dataBuffer, 0, p+1);
+                targetStream.Write(dataBuffer, 0, p+1);
             }
 
         }
