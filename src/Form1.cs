@@ -150,7 +150,7 @@ namespace USBHIDControl
         {
             btn_send.Enabled = true;
             img_Title.Enabled = true;
-            string url = (FirmwareList.Items[FirmwareList.SelectedIndex] as ListBoxItemEx).Leg;
+            string url = (FirmwareList.Items[FirmwareList.SelectedIndex] as ListBoxItemEx).NotesURL;
             WebRequest req = WebRequest.Create(url);
             HttpWebResponse rsp = (HttpWebResponse)req.GetResponse();
             Stream stream = rsp.GetResponseStream();
@@ -295,7 +295,7 @@ namespace USBHIDControl
                         ListFileName = "lenlist-tcx01.idl";
                         break;
                     case TZC01:
-                        form_config.UpdataeUI4TZC01();
+                        form_config.UpdateUI4TZC01();
                         ListFileName = "lenlist-tzc01.idl";
                         break;
                     default:

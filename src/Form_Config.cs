@@ -215,7 +215,7 @@ namespace USBHIDControl
             this.button_ok.Enabled = false;
             try
             {
-                using (FileStream fs = new FileStream(LSTFILENAME, FileMode.Open))
+                using (FileStream fs = new FileStream(list_file_name, FileMode.Open))
                 {
                 byte[] data = new byte[fs.Length];             
 
@@ -256,7 +256,7 @@ namespace USBHIDControl
         {
             try
             {
-                FileStream fs = new FileStream(LSTFILENAME, FileMode.Create);
+                FileStream fs = new FileStream(list_file_name, FileMode.Create);
                 foreach (string item in listBoxOfLen.Items)
                 {
                     string str = item.Replace("->", "\r") + "\r";
@@ -272,7 +272,7 @@ namespace USBHIDControl
             
         }
 
-        private string LSTFILENAME;
+        private string list_file_name;
         private void listBoxOfLen_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Null when the selection is cleared, for example by Items.Clear in GetListFromFile.
@@ -280,7 +280,7 @@ namespace USBHIDControl
             this.trackBar1.Enabled = true;
             this.button_ok.Enabled = true;
             string s  = this.listBoxOfLen.SelectedItem.ToString().Replace("->","%");
-            string[] ss = s.ToString().Split(new Char[] { '%' });
+            string[] ss = s.Split(new Char[] { '%' });
             // Setting Value in code does not raise Scroll, so the item text is not rewritten here;
             // a stored speed outside the slider's current Minimum..Maximum makes TrackBar throw
             // ArgumentOutOfRangeException.
@@ -308,7 +308,7 @@ namespace USBHIDControl
 
         internal void SetFileName(string name)
         {
-            this.LSTFILENAME = name;
+            this.list_file_name = name;
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace USBHIDControl
         /// Restores the designer's 3..20 range; Maximum is set first, so a Value above 20 is pulled
         /// down before Minimum is raised to 3.
         /// </summary>
-        internal void UpdataeUI4TZC01()
+        internal void UpdateUI4TZC01()
         {
             this.trackBar1.Maximum = 20;
             this.trackBar1.Minimum = 3;
@@ -350,20 +350,20 @@ namespace USBHIDControl
     {
         public string Title;    //title
         public string Body;
-        public string Leg;
-        public int Heigh;       //drawing height
+        public string NotesURL;
+        public int Height;       //drawing height
         public string URL;
         public int VID;
         public int PID;
         /// <summary>
-        /// One entry for ListBoxEX; Heigh drives both OnMeasureItem and the font sizes in OnPaint.
+        /// One entry for ListBoxEX; Height drives both OnMeasureItem and the font sizes in OnPaint.
         /// </summary>
-        public ListBoxItemEx(int heigh, string til, string body, string leg, string url, int vid, int pid)
+        public ListBoxItemEx(int height, string title, string body, string notesURL, string url, int vid, int pid)
         {
-            this.Heigh = heigh;
-            this.Title = til;
+            this.Height = height;
+            this.Title = title;
             this.Body = body;
-            this.Leg = leg;
+            this.NotesURL = notesURL;
             this.URL = url;
             this.VID = vid;
             this.PID = pid;
@@ -400,16 +400,16 @@ namespace USBHIDControl
         {
             base.OnMeasureItem(e);
             // Every item must be a ListBoxItemEx; the as cast gives null for any other object, and
-            // reading Heigh would then throw.
+            // reading Height would then throw.
             ListBoxItemEx item = (this.Items[e.Index]) as ListBoxItemEx;
-            e.ItemHeight = item.Heigh;
+            e.ItemHeight = item.Height;
         }
         //重构列表窗口的绘图事件
         protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
         {
       
             // Background first, then each item rectangle is filled again, light blue when
-            // selected. Font sizes come from the height minus 6: with Heigh 48 the title is 42*4/7
+            // selected. Font sizes come from the height minus 6: with Height 48 the title is 42*4/7
             // = 24 px and the body is 42*3/7 = 18 px, drawn 42*2/3 = 28 px below the row top.
             e.Graphics.FillRectangle(Brushes.LightGray, new Rectangle(0, 0, Width, Height));
 
@@ -420,10 +420,10 @@ namespace USBHIDControl
                 if (i == this.SelectedIndex)
                 {
                     e.Graphics.FillRectangle(Brushes.LightBlue, r);
-                    Font font1 = new Font("", (item.Heigh - 6) * 4 / 7, GraphicsUnit.Pixel);
+                    Font font1 = new Font("", (item.Height - 6) * 4 / 7, GraphicsUnit.Pixel);
                     e.Graphics.DrawString(item.Title, font1, Brushes.Black, new PointF(r.Left + 3, r.Top));
-                    Font font2 = new Font("", (item.Heigh - 6) * 3 / 7, GraphicsUnit.Pixel);
-                    e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Heigh - 6) * 2 / 3));
+                    Font font2 = new Font("", (item.Height - 6) * 3 / 7, GraphicsUnit.Pixel);
+                    e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Height - 6) * 2 / 3));
                     font1.Dispose();
                     font2.Dispose();
                 }
@@ -431,10 +431,10 @@ namespace USBHIDControl
                 else
                 {
                     e.Graphics.FillRectangle(Brushes.LightGray, r);
-                    Font font1 = new Font("", (item.Heigh - 6) * 4 / 7, GraphicsUnit.Pixel);
+                    Font font1 = new Font("", (item.Height - 6) * 4 / 7, GraphicsUnit.Pixel);
                     e.Graphics.DrawString(item.Title, font1, Brushes.Black, new PointF(r.Left + 3, r.Top));
-                    Font font2 = new Font("", (item.Heigh - 6) * 3 / 7, GraphicsUnit.Pixel);
-                    e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Heigh - 6) * 2 / 3));
+                    Font font2 = new Font("", (item.Height - 6) * 3 / 7, GraphicsUnit.Pixel);
+                    e.Graphics.DrawString(item.Body, font2, Brushes.Black, new PointF(r.Left + 3, r.Top + (item.Height - 6) * 2 / 3));
                     font1.Dispose();
                     font2.Dispose();
                 }
