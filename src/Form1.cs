@@ -283,8 +283,7 @@ namespace USBHIDControl
             {
                 byte[] a = ((byte[])rpt.reportBuff.Clone());
                 byte[] parameter = a.Skip(10).ToArray();
-                string ret = "no name";
-                form_config.LenName = ret;
+                form_config.LenName = "no name";
                 form_config.ID = BitConverter.ToInt32(parameter, 0);
                 form_config.Min_focal_length = BitConverter.ToInt16(parameter, 4);
                 form_config.Max_focal_length = BitConverter.ToInt16(parameter, 6);
@@ -345,8 +344,8 @@ namespace USBHIDControl
                     case TZC01:
                         for (len = 0; len + 5 < slist.Length;len += 6)
                         {
-                            int daparam = Convert.ToInt32(slist[1 + len],16);
-                            Array.Copy(BitConverter.GetBytes(daparam), 0, CacheOfConfigTable, i, 4);
+                            int id = Convert.ToInt32(slist[1 + len],16);
+                            Array.Copy(BitConverter.GetBytes(id), 0, CacheOfConfigTable, i, 4);
 
                             byte bparam = Convert.ToByte(slist[4 + len]);
                             Array.Copy(BitConverter.GetBytes((Int16)bparam), 0, CacheOfConfigTable, i + 4, 1);
@@ -360,8 +359,8 @@ namespace USBHIDControl
                     case TCX01:
                         for (len = 0; len + 5 < slist.Length; len += 6)
                         {
-                            int daparam = Convert.ToInt32(slist[1 + len], 16);
-                            Array.Copy(BitConverter.GetBytes(daparam), 0, CacheOfConfigTable, i, 4);
+                            int id = Convert.ToInt32(slist[1 + len], 16);
+                            Array.Copy(BitConverter.GetBytes(id), 0, CacheOfConfigTable, i, 4);
 
                             ushort uparam = Convert.ToUInt16(slist[4 + len]);
                             uparam *= 10;
@@ -489,11 +488,11 @@ namespace USBHIDControl
                         }
                         break;
                     case 1://收到数据开始写数据
-                        int xTest;
-                        xTest = FirmwareBin.Length;
+                        int paddedLength;
+                        paddedLength = FirmwareBin.Length;
                         //自动向上调整至1024的倍数，确保文件传输完每次调用写入
-                        xTest = (xTest / 1024) * 1024 + 1024;
-                        if (position_of_file <= xTest)
+                        paddedLength = (paddedLength / 1024) * 1024 + 1024;
+                        if (position_of_file <= paddedLength)
                         {
                             StartWriteApp();//动态循环写入数据
                             if (position_of_file > pro_Bar1.Maximum)
